@@ -473,10 +473,9 @@ namespace VelnoLin.Bussiness
             LogHelper.InfoInterface("CCBSale", "total_fee2：" + ((req.total_fee) * 0.01).ToString());
             LogHelper.InfoInterface("CCBSale", "total_fee3：" + (Convert.ToDouble(req.total_fee) * 0.01).ToString());
 
-            // total_fee is in fen and is converted to yuan as a double. For example, 1234 gives
-            // "12.34". The text comes from double.ToString, so the current culture and binary
-            // rounding can change it, and that changes the signed string.
-            paramMap.Add("AMOUNT", (Convert.ToDouble(req.total_fee) * 0.01).ToString());
+            // total_fee is in fen and is converted to yuan as a decimal. For example, 1234 gives
+            // "12.34" and 35 gives "0.35".
+            paramMap.Add("AMOUNT", (req.total_fee / 100m).ToString(System.Globalization.CultureInfo.InvariantCulture));
             paramMap.Add("QRCODE", req.auth_code);
             paramMap.Add("REMARK1", req.desc);
             paramMap.Add("REMARK2", req.ver);

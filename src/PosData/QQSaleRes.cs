@@ -1,0 +1,15 @@
+namespace PosWebService.PosData
+{
+    /// <summary>
+    /// The gateway's answer to a sale.
+    /// </summary>
+    public class QQSaleRes
+    {
+        /// <summary>Y on success, N otherwise.</summary>
+        public string RESULT { get; set; }
+        public string ORDERID { get; set; }
+        public string AMOUNT { get; set; }
+        public string ERRCODE { get; set; }
+        public string ERRMSG { get; set; }
+    }
+}

@@ -1,0 +1,12 @@
+namespace PosWebService.PosData
+{
+    /// <summary>
+    /// The relay's answer to a refund status query.
+    /// </summary>
+    public class WLRefundRes_Query
+    {
+        public string RETURN_CODE { get; set; }
+        public string RETURN_MSG { get; set; }
+        public WLTxInfo TX_INFO { get; set; }
+    }
+}
