@@ -76,8 +76,9 @@ namespace PosInterface.Tests
                     ctx.Response.Close();
                 }
             }
-            catch (Exception) when (!listener.IsListening)
+            catch (HttpListenerException)
             {
+                // Closed by Dispose.
             }
         }
 
