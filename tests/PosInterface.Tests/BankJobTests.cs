@@ -1,4 +1,3 @@
-using System;
 using BankGateway;
 using PosWebService.PosData;
 using VelnoLin.Bussiness;
@@ -14,11 +13,12 @@ namespace PosInterface.Tests
     public class BankJobTests
     {
         private const string Key = "merchant-key";
-        private static readonly string Address = "http://127.0.0.1:" + TestDb.FreePort();
+        private static readonly int Port = TestDb.FreePort();
+        private static readonly string Address = "http://127.0.0.1:" + Port;
 
         static BankJobTests()
         {
-            Gateway.Start("127.0.0.1", int.Parse(Address.Substring(Address.LastIndexOf(':') + 1)), Key);
+            Gateway.Start("127.0.0.1", Port, Key);
             TestDb.AddRow(10, 100, Address, Address, Key, "POS01");
         }
 
