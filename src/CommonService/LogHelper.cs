@@ -18,11 +18,12 @@ namespace CommonService
         public static void Info(string msg)
         {
             string dir = Path.Combine(AppContext.BaseDirectory, "Log");
+            DateTime now = DateTime.Now;
             lock (fileLock)
             {
                 Directory.CreateDirectory(dir);
-                File.AppendAllText(Path.Combine(dir, DateTime.Now.ToString("yyyyMMdd") + ".log"),
-                    DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + msg + Environment.NewLine);
+                File.AppendAllText(Path.Combine(dir, now.ToString("yyyyMMdd") + ".log"),
+                    now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + msg + Environment.NewLine);
             }
         }
     }
