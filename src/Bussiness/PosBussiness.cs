@@ -14,6 +14,7 @@ using System.Net.Security;
 using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
+using System.Text.RegularExpressions;
 
 namespace VelnoLin.Bussiness
 {
@@ -57,7 +58,7 @@ namespace VelnoLin.Bussiness
                 { reqStream.Write(bs, 0, bs.Length); }
                 // A non-2xx status makes GetResponse throw WebException, which lands in the catch,
                 // so any body the server sent with the error is lost.
-                StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
+                using StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
                 string responseStr = sr.ReadToEnd().Trim();
                 response = responseStr;
 
@@ -92,8 +93,9 @@ namespace VelnoLin.Bussiness
                 var request = new RestRequest(Method.GET);
                 IRestResponse resp = client.Execute(request);
 
-                // RestSharp does not throw on HTTP or network errors here, so this returns true
-                // even when Content is empty or an error page.
+                // RestSharp does not throw on HTTP or network errors, so they are thrown here.
+                if (!resp.IsSuccessful)
+                    throw resp.ErrorException ?? new WebException((int)resp.StatusCode + " " + resp.StatusDescription);
                 response = resp.Content;
 
                 LogHelper.InfoInterface("接口返回 ", response);
@@ -128,12 +130,13 @@ namespace VelnoLin.Bussiness
                     request.AddHeader("X-AuthorizationToken", accessToken);
                 request.AddParameter("application/json", data, ParameterType.RequestBody);
                 IRestResponse resp = client.Execute(request);
+                if (!resp.IsSuccessful)
+                    throw resp.ErrorException ?? new WebException((int)resp.StatusCode + " " + resp.StatusDescription);
                 response = resp.Content;
 
                 LogHelper.InfoInterface("接口接收 ", "[" + url + "]数据:" + response);
 
-                // In contrast to GetTrans_Json, an empty body counts as failure. A non-empty error
-                // body from a non-2xx status still returns true.
+                // In contrast to GetTrans_Json, an empty body counts as failure.
                 if (string.IsNullOrEmpty(response))
                 {
                     return false;
@@ -179,6 +182,8 @@ namespace VelnoLin.Bussiness
                 request.AddHeader("content-type", "application/json");
                 request.AddParameter("application/json", data, ParameterType.RequestBody);
                 IRestResponse resp = client.Execute(request);
+                if (!resp.IsSuccessful)
+                    throw resp.ErrorException ?? new WebException((int)resp.StatusCode + " " + resp.StatusDescription);
                 response = resp.Content;
 
                 LogHelper.InfoInterface("PostTrans_Json1接口接收 ", "[" + url + "]数据:" + response);
@@ -253,7 +258,8 @@ namespace VelnoLin.Bussiness
                     LogHelper.InfoInterface("WEB_TLS12:Y", "");
                 }
                 LogHelper.InfoInterface("发送:" + url, "");
-                LogHelper.InfoInterface("data:" + data, "");
+                // The relay's user and certificate passwords are masked in the log.
+                LogHelper.InfoInterface("data:" + Regex.Replace(data, "\"(USER_PASS|CERPASS)\":\"(?:[^\"\\\\]|\\\\.)*\"", "\"$1\":\"******\""), "");
 
                 byte[] bs = Encoding.UTF8.GetBytes(data);
                 if (url.StartsWith("https", StringComparison.OrdinalIgnoreCase))
@@ -271,7 +277,7 @@ namespace VelnoLin.Bussiness
                     req.Headers.Add("Authorization", accessToken);
                 using (Stream reqStream = req.GetRequestStream())
                 { reqStream.Write(bs, 0, bs.Length); }
-                StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
+                using StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
                 string responseStr = sr.ReadToEnd().Trim();
                 LogHelper.InfoInterface("接收:" + responseStr, "");
 
@@ -316,7 +322,7 @@ namespace VelnoLin.Bussiness
                 using (Stream reqStream = req.GetRequestStream())
                 { reqStream.Write(bs, 0, bs.Length); }
 
-                StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
+                using StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
 
                 string responseStr = sr.ReadToEnd().Trim();
 
@@ -585,8 +591,7 @@ namespace VelnoLin.Bussiness
                 {
                     
                     LogHelper.InfoInterface(fdbh + "QQRefundQuery", "解析JSON异常：" + err.Message);
-                    // On a parse failure, msg stays empty, unlike QQSale, so the caller gets false
-                    // with no reason given.
+                    msg = "解析JSON异常：" + err.Message;
                     return false;
                 }
 
@@ -655,6 +660,7 @@ namespace VelnoLin.Bussiness
                 {
                    
                     LogHelper.InfoInterface(fdbh + "QQRefund", "解析JSON异常：" + err.Message);
+                    msg = "解析JSON异常：" + err.Message;
                     return false;
                 }
 

@@ -28,6 +28,20 @@ namespace CommonService.Cache
             entries[Key(name, keys)] = Tuple.Create(DateTime.Now.AddSeconds(time), value);
         }
 
+        /// <summary>
+        /// Drops every entry cached under name.
+        /// </summary>
+        public static void RemoveCache(string name)
+        {
+            foreach (string key in entries.Keys)
+            {
+                if (key.StartsWith(name + "|"))
+                {
+                    entries.TryRemove(key, out _);
+                }
+            }
+        }
+
         private static string Key(string name, string[] keys)
         {
             return name + "|" + string.Join("|", keys);

@@ -30,9 +30,9 @@ namespace VelnoLin.DBProc
             msg = string.Empty;
             res = null;
 
-            // Cache key is id and till number only, without fdbh, so two stores sharing an id and
-            // till number share one cached entry. An empty sktno gives a key like "5&".
-            res = CacheProc.GetCache<InterfaceParam>("GetInterfaceParam", new string[]{ id+"&"+sktno });
+            // Cache key is id, store and till number, so each store keeps its own entry. An empty
+            // sktno gives a key like "5&100&".
+            res = CacheProc.GetCache<InterfaceParam>("GetInterfaceParam", new string[]{ id+"&"+fdbh+"&"+sktno });
             if (res != null)
             {
                 return true;
@@ -47,8 +47,7 @@ namespace VelnoLin.DBProc
                 object ro = new object();
                 strSql.Append("select ID,NAME,APPKEY,APPSECRET,URL,VAL1,VAL2,VAL3,VAL5,VAL6,VAL7,VAL8,VAL9 from POS_INTERFACE WHERE ID=:ID ");
                 // FDBH=-1 marks a row that applies to every store. Only the first returned row is
-                // read, so when both a store row and a -1 row match, which one wins depends on
-                // database row order.
+                // read; the ORDER BY below puts the store's own row before the -1 row.
                 strSql.Append(" AND(FDBH=:FDBH OR FDBH=-1)");
                 if (!String.IsNullOrEmpty(sktno))
                 {
@@ -56,6 +55,7 @@ namespace VelnoLin.DBProc
                     // result.
                     strSql.Append(" AND VAL4=:SKTNO");
                 }
+                strSql.Append(" ORDER BY FDBH DESC");
                 ro = new
                 {
                     ID = i_id,
@@ -92,7 +92,7 @@ namespace VelnoLin.DBProc
                 {
                     // Cached for 240 under the same key that was read above. A failed lookup is
                     // never cached, so each miss queries the database again.
-                    CacheProc.AddCache("GetInterfaceParam", 240, res, new string[] { id + "&" + sktno });
+                    CacheProc.AddCache("GetInterfaceParam", 240, res, new string[] { id + "&" + fdbh + "&" + sktno });
                 }
                 
                 return true;
@@ -137,9 +137,9 @@ namespace VelnoLin.DBProc
                     ID = id
                 };
 
-                // This does not evict the GetInterfaceParam cache, so readers can see the old
-                // VAL1/VAL2 until the cached entry expires.
+                // Drops the GetInterfaceParam cache, so readers see the new VAL1/VAL2 at once.
                 int iRes = DbHelper.InsertOrUpdateSqlWithTran(strSql.ToString(), ro);
+                CacheProc.RemoveCache("GetInterfaceParam");
                 if (iRes > 0)
                 {
                     return true;

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using BankGateway;
 using PosWebService.PosData;
 using VelnoLin.Bussiness;
@@ -67,7 +69,12 @@ namespace PosInterface.Tests
         {
             Sell(Load("10"), "S3", 1234);
             var req = new WLRefundReq_Query { TX_INFO = new WLTxInfo { ORDER = "S3" } };
+            string log = Path.Combine(AppContext.BaseDirectory, "Log", DateTime.Now.ToString("yyyyMMdd") + ".log");
+            File.Delete(log);
             Assert.True(PosBussiness.QQSaleQuery3(100, Load("10"), req, out object res, out string msg), msg);
+            // The relay password (VAL6) is masked in the log.
+            Assert.Contains("\"USER_PASS\":\"******\"", File.ReadAllText(log));
+            Assert.DoesNotContain("PASS1", File.ReadAllText(log));
             var query = (WLRes_Query)res;
             Assert.Equal("000000", query.RETURN_CODE);
             Assert.Equal("已支付", query.RETURN_MSG);

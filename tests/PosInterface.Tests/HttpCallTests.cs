@@ -55,7 +55,7 @@ namespace PosInterface.Tests
         }
 
         [Fact]
-        public void HttpCalls_UnreachableAddressOrEmptyAnswer_GiveFalse()
+        public void HttpCalls_UnreachableAddressErrorStatusOrEmptyAnswer_GiveFalse()
         {
             string unreachable = "http://127.0.0.1:" + TestDb.FreePort() + "/";
             string response = "";
@@ -65,6 +65,16 @@ namespace PosInterface.Tests
             Assert.StartsWith("访问失败：", response);
             Assert.False(PosBussiness.Trans(unreachable, "a=1", "", ref response));
             Assert.StartsWith("访问失败：", response);
+            Assert.False(PosBussiness.GetTrans_Json(unreachable, ref response));
+            Assert.StartsWith("访问失败：", response);
+
+            using (var server = new Recorder { Answer = "busy", Status = 500 })
+            {
+                Assert.False(PosBussiness.GetTrans_Json(server.Url, ref response));
+                Assert.StartsWith("访问失败：", response);
+                Assert.False(PosBussiness.PostTrans_Json(server.Url, "{}", ref response));
+                Assert.False(PosBussiness.PostTrans_Json1(server.Url, "{}", ref response));
+            }
 
             using (var server = new Recorder())
             {

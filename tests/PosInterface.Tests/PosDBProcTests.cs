@@ -12,6 +12,7 @@ namespace PosInterface.Tests
         {
             TestDb.AddRow(1, 100, "store100", val1: "POS100");
             TestDb.AddRow(2, -1, "everyStore", val1: "POSALL");
+            TestDb.AddRow(2, 100, "ownRow");
 
             Assert.True(PosDBProc.GetInterfaceParam("1", "100", "", out InterfaceParam own, out string msg));
             Assert.Equal("", msg);
@@ -20,9 +21,13 @@ namespace PosInterface.Tests
             Assert.Equal("POS100", own.Val1);
             Assert.Equal("M001", own.Val2);
 
+            // Store 100's own row comes before the row for every store, and store 200 does not get
+            // store 100's cached entry.
+            Assert.True(PosDBProc.GetInterfaceParam("2", "100", "", out own, out msg));
+            Assert.Equal("ownRow", own.Name);
             Assert.True(PosDBProc.GetInterfaceParam("2", "200", "", out InterfaceParam shared, out msg));
             Assert.Equal("everyStore", shared.Name);
-            // Another till, so the cache, which is keyed by id and till alone, is not asked.
+            // Another store and till, so the cache is not asked.
             Assert.False(PosDBProc.GetInterfaceParam("1", "200", "01", out _, out msg));
         }
 
@@ -59,8 +64,11 @@ namespace PosInterface.Tests
         public void UpateInterfaceParam_WritesTokenAndTime()
         {
             TestDb.AddRow(5, 100, "token");
+            Assert.True(PosDBProc.GetInterfaceParam("5", "100", "", out _, out string msg));
 
-            Assert.True(PosDBProc.UpateInterfaceParam(5, "tok-1", "2026-12-13 10:00:00", out string msg));
+            Assert.True(PosDBProc.UpateInterfaceParam(5, "tok-1", "2026-12-13 10:00:00", out msg));
+            Assert.True(PosDBProc.GetInterfaceParam("5", "100", "", out InterfaceParam cached, out msg));
+            Assert.Equal("tok-1", cached.Val1);
             var row = DbHelper.SelectAll("select VAL1, VAL2 from POS_INTERFACE where ID = :ID", new { ID = 5 }).Rows[0];
             Assert.Equal("tok-1", row["VAL1"]);
             Assert.Equal("2026-12-13 10:00:00", row["VAL2"]);

@@ -43,13 +43,15 @@ namespace PosInterface.Tests
     }
 
     /// <summary>
-    /// An HTTP server on a free loopback port that records the last request and answers Answer.
+    /// An HTTP server on a free loopback port that records the last request and answers Answer
+    /// with Status.
     /// </summary>
     internal sealed class Recorder : IDisposable
     {
         private readonly HttpListener listener = new HttpListener();
         public readonly string Url = "http://127.0.0.1:" + TestDb.FreePort() + "/";
         public string Answer = "";
+        public int Status = 200;
         public string Method, Body, ContentType;
         public NameValueCollection Headers;
 
@@ -72,6 +74,7 @@ namespace PosInterface.Tests
                     ContentType = ctx.Request.ContentType;
                     Headers = ctx.Request.Headers;
                     byte[] bytes = Encoding.UTF8.GetBytes(Answer);
+                    ctx.Response.StatusCode = Status;
                     ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
                     ctx.Response.Close();
                 }
