@@ -79,6 +79,14 @@ namespace VelnoLin.Bussiness
         }//HttpPost_Json
 
 
+        // RestSharp does not throw on HTTP or network errors, so they are thrown here, into the
+        // caller's catch.
+        private static void ThrowIfFailed(IRestResponse resp)
+        {
+            if (!resp.IsSuccessful)
+                throw resp.ErrorException ?? new WebException((int)resp.StatusCode + " " + resp.StatusDescription);
+        }
+
         public static bool GetTrans_Json(string url, ref string response)
         {
 
@@ -93,9 +101,7 @@ namespace VelnoLin.Bussiness
                 var request = new RestRequest(Method.GET);
                 IRestResponse resp = client.Execute(request);
 
-                // RestSharp does not throw on HTTP or network errors, so they are thrown here.
-                if (!resp.IsSuccessful)
-                    throw resp.ErrorException ?? new WebException((int)resp.StatusCode + " " + resp.StatusDescription);
+                ThrowIfFailed(resp);
                 response = resp.Content;
 
                 LogHelper.InfoInterface("接口返回 ", response);
@@ -130,8 +136,7 @@ namespace VelnoLin.Bussiness
                     request.AddHeader("X-AuthorizationToken", accessToken);
                 request.AddParameter("application/json", data, ParameterType.RequestBody);
                 IRestResponse resp = client.Execute(request);
-                if (!resp.IsSuccessful)
-                    throw resp.ErrorException ?? new WebException((int)resp.StatusCode + " " + resp.StatusDescription);
+                ThrowIfFailed(resp);
                 response = resp.Content;
 
                 LogHelper.InfoInterface("接口接收 ", "[" + url + "]数据:" + response);
@@ -182,8 +187,7 @@ namespace VelnoLin.Bussiness
                 request.AddHeader("content-type", "application/json");
                 request.AddParameter("application/json", data, ParameterType.RequestBody);
                 IRestResponse resp = client.Execute(request);
-                if (!resp.IsSuccessful)
-                    throw resp.ErrorException ?? new WebException((int)resp.StatusCode + " " + resp.StatusDescription);
+                ThrowIfFailed(resp);
                 response = resp.Content;
 
                 LogHelper.InfoInterface("PostTrans_Json1接口接收 ", "[" + url + "]数据:" + response);

@@ -73,8 +73,9 @@ namespace PosInterface.Tests
             File.Delete(log);
             Assert.True(PosBussiness.QQSaleQuery3(100, Load("10"), req, out object res, out string msg), msg);
             // The relay password (VAL6) is masked in the log.
-            Assert.Contains("\"USER_PASS\":\"******\"", File.ReadAllText(log));
-            Assert.DoesNotContain("PASS1", File.ReadAllText(log));
+            string written = File.ReadAllText(log);
+            Assert.Contains("\"USER_PASS\":\"******\"", written);
+            Assert.DoesNotContain("PASS1", written);
             var query = (WLRes_Query)res;
             Assert.Equal("000000", query.RETURN_CODE);
             Assert.Equal("已支付", query.RETURN_MSG);

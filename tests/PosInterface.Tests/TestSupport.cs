@@ -79,7 +79,7 @@ namespace PosInterface.Tests
                     ctx.Response.Close();
                 }
             }
-            catch (HttpListenerException)
+            catch (Exception e) when (e is HttpListenerException || e is ObjectDisposedException)
             {
                 // Closed by Dispose.
             }
