@@ -15,6 +15,7 @@ using System.Security.Cryptography;
 using System.Security.Cryptography.X509Certificates;
 using System.Text;
 using System.Text.RegularExpressions;
+using System.Threading;
 
 namespace VelnoLin.Bussiness
 {
@@ -95,9 +96,9 @@ namespace VelnoLin.Bussiness
                 LogHelper.InfoInterface("接口发送 ", url );
 
                 var client = new RestClient(url);
-                // -1 disables the timeout, so an unresponsive server blocks this call
-                // indefinitely.
-                client.Timeout = -1;
+                // Timeout.Infinite disables the timeout, so an unresponsive server blocks this
+                // call indefinitely.
+                client.Timeout = Timeout.Infinite;
                 var request = new RestRequest(Method.GET);
                 IRestResponse resp = client.Execute(request);
 
@@ -129,7 +130,7 @@ namespace VelnoLin.Bussiness
                 LogHelper.InfoInterface("接口发送 ", "[" + url + "]数据:" + data);
 
                 var client = new RestClient(url);
-                client.Timeout = -1;
+                client.Timeout = Timeout.Infinite;
                 var request = new RestRequest(Method.POST);         
                 request.AddHeader("Content-Type", "application/json");
                 if (!string.IsNullOrEmpty(accessToken))
@@ -235,7 +236,7 @@ namespace VelnoLin.Bussiness
         {
             // Milliseconds since the Unix epoch in UTC. For example, 2020-01-01T00:00:00Z gives
             // "1577836800000".
-            return Convert.ToInt64((DateTime.UtcNow - new DateTime(1970, 1, 1, 0, 0, 0, 0)).TotalMilliseconds).ToString();
+            return Convert.ToInt64((DateTime.UtcNow - DateTime.UnixEpoch).TotalMilliseconds).ToString();
         }
 
 
