@@ -60,8 +60,7 @@ namespace VelnoLin.Bussiness
                 // A non-2xx status makes GetResponse throw WebException, which lands in the catch,
                 // so any body the server sent with the error is lost.
                 using StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
-                string responseStr = sr.ReadToEnd().Trim();
-                response = responseStr;
+                response = sr.ReadToEnd().Trim();
 
                 LogHelper.InfoInterface("接口接收 ", "[" + url + "]数据:" + response);
                 return true;
@@ -283,10 +282,9 @@ namespace VelnoLin.Bussiness
                 using (Stream reqStream = req.GetRequestStream())
                 { reqStream.Write(bs, 0, bs.Length); }
                 using StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
-                string responseStr = sr.ReadToEnd().Trim();
-                LogHelper.InfoInterface("接收:" + responseStr, "");
+                response = sr.ReadToEnd().Trim();
+                LogHelper.InfoInterface("接收:" + response, "");
 
-                response = responseStr;
                 return true;
             }
             catch (Exception err)
@@ -329,11 +327,10 @@ namespace VelnoLin.Bussiness
 
                 using StreamReader sr = new StreamReader(req.GetResponse().GetResponseStream());
 
-                string responseStr = sr.ReadToEnd().Trim();
+                response = sr.ReadToEnd().Trim();
 
-                LogHelper.InfoInterface("接收:" + responseStr, "");
+                LogHelper.InfoInterface("接收:" + response, "");
 
-                response = responseStr;
                 return true;
 
             }
@@ -362,10 +359,9 @@ namespace VelnoLin.Bussiness
                     sb.Append(temp.Key + "=" + temp.Value + "&");
                 }
             }
-            var length = sb.Length;
             // Removes the trailing '&'. If every value is empty, the length is 0 and Remove throws
             // ArgumentOutOfRangeException.
-            sb.Remove(--length, 1);
+            sb.Remove(sb.Length - 1, 1);
 
             return  sb.ToString();
         }
@@ -422,8 +418,7 @@ namespace VelnoLin.Bussiness
                 //***构建返回值
                 try
                 {
-                    WLRes_Query qqRes = responseStr.FromJson<WLRes_Query>();
-                    res = qqRes;
+                    res = responseStr.FromJson<WLRes_Query>();
                 }
                 catch (Exception err)
                 {
@@ -521,8 +516,7 @@ namespace VelnoLin.Bussiness
                 {
                     // Any JSON that parses counts as success. The caller has to inspect QQSaleRes
                     // for the bank's result code.
-                    QQSaleRes qqRes = responseStr.FromJson<QQSaleRes>();
-                    res = qqRes;
+                    res = responseStr.FromJson<QQSaleRes>();
                 }
                 catch (Exception err)
                 {
@@ -589,8 +583,7 @@ namespace VelnoLin.Bussiness
                 //***构建返回值
                 try
                 {
-                    WLRefundRes_Query qqRes = responseStr.FromJson<WLRefundRes_Query>();
-                    res = qqRes;
+                    res = responseStr.FromJson<WLRefundRes_Query>();
                 }
                 catch (Exception err)
                 {
@@ -658,8 +651,7 @@ namespace VelnoLin.Bussiness
                 //***构建返回值
                 try
                 {
-                    WLRefundRes qqRes = responseStr.FromJson<WLRefundRes>();
-                    res = qqRes;
+                    res = responseStr.FromJson<WLRefundRes>();
                 }
                 catch (Exception err)
                 {
@@ -734,8 +726,7 @@ namespace VelnoLin.Bussiness
                 //***构建返回值
                 try
                 {
-                    QQSaleQueryRes qqRes = responseStr.FromJson<QQSaleQueryRes>();
-                    res = qqRes;
+                    res = responseStr.FromJson<QQSaleQueryRes>();
                 }
                 catch (Exception err)
                 {
