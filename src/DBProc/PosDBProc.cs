@@ -44,7 +44,7 @@ namespace VelnoLin.DBProc
             StringBuilder strSql = new StringBuilder();
             try
             {
-                object ro = new object();
+                object sqlParam;
                 strSql.Append("select ID,NAME,APPKEY,APPSECRET,URL,VAL1,VAL2,VAL3,VAL5,VAL6,VAL7,VAL8,VAL9 from POS_INTERFACE WHERE ID=:ID ");
                 // FDBH=-1 marks a row that applies to every store. Only the first returned row is
                 // read; the ORDER BY below puts the store's own row before the -1 row.
@@ -56,14 +56,14 @@ namespace VelnoLin.DBProc
                     strSql.Append(" AND VAL4=:SKTNO");
                 }
                 strSql.Append(" ORDER BY FDBH DESC");
-                ro = new
+                sqlParam = new
                 {
                     ID = i_id,
                     FDBH = fdbh,
                     SKTNO = sktno
                 };
 
-                var dt = DbHelper.SelectAll(strSql.ToString(), ro);
+                var dt = DbHelper.SelectAll(strSql.ToString(), sqlParam);
                 if (dt != null && dt.Rows.Count > 0)
                 {
 
@@ -112,7 +112,7 @@ namespace VelnoLin.DBProc
             StringBuilder strSql = new StringBuilder();
             try
             {
-                object ro = new object();
+                object sqlParam;
                 strSql.Append(" update POS_INTERFACE set ");
                 if (!String.IsNullOrEmpty(dateTime))
                 {
@@ -130,7 +130,7 @@ namespace VelnoLin.DBProc
                 // caught and false is returned.
                 strSql.Append(" WHERE ID= :ID");
 
-                ro = new
+                sqlParam = new
                 {
                     VAL1 = token,
                     VAL2 = dateTime,
@@ -138,7 +138,7 @@ namespace VelnoLin.DBProc
                 };
 
                 // Drops the GetInterfaceParam cache, so readers see the new VAL1/VAL2 at once.
-                int iRes = DbHelper.InsertOrUpdateSqlWithTran(strSql.ToString(), ro);
+                int iRes = DbHelper.InsertOrUpdateSqlWithTran(strSql.ToString(), sqlParam);
                 CacheProc.RemoveCache("GetInterfaceParam");
                 if (iRes > 0)
                 {
