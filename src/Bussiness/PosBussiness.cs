@@ -218,16 +218,16 @@ namespace VelnoLin.Bussiness
         //***公钥加密
         public static string RSAEncrypt(string strPublicKeyPath, string strText)
         {
-            string strCertPath = File.ReadAllText(strPublicKeyPath);
+            string strPublicKey = File.ReadAllText(strPublicKeyPath);
             //***按规则组合公钥
-            strCertPath = "<RSAKeyValue><Modulus>" + strCertPath.Replace("\\r\\n", "") + "</Modulus><Exponent>SHOP-EXPONENT</Exponent></RSAKeyValue>";
+            strPublicKey = "<RSAKeyValue><Modulus>" + strPublicKey.Replace("\\r\\n", "") + "</Modulus><Exponent>SHOP-EXPONENT</Exponent></RSAKeyValue>";
             RSACryptoServiceProvider rsaprovider = new RSACryptoServiceProvider();
-            rsaprovider.FromXmlString(strCertPath);
-            byte[] bteMi = Encoding.UTF8.GetBytes(strText);
+            rsaprovider.FromXmlString(strPublicKey);
+            byte[] bteText = Encoding.UTF8.GetBytes(strText);
             // false selects PKCS#1 v1.5 padding, so with a 2048-bit key the UTF-8 text can be at
             // most 245 bytes, or Encrypt throws.
-            byte[] bteMi2 = rsaprovider.Encrypt(bteMi, false);
-            return Convert.ToBase64String(bteMi2);
+            byte[] bteEncrypted = rsaprovider.Encrypt(bteText, false);
+            return Convert.ToBase64String(bteEncrypted);
         }
 
         //***取得时间戳
@@ -350,13 +350,13 @@ namespace VelnoLin.Bussiness
         private static string MakeRequestString(SortedDictionary<string, string> paramsMap)
         {
             var sb = new StringBuilder();
-            foreach (var temp in paramsMap)
+            foreach (var param in paramsMap)
             {
                 // Empty fields are dropped from both the signed string and the query string, so
                 // the server must also omit them when it checks the signature.
-                if (!string.IsNullOrEmpty(temp.Value))
+                if (!string.IsNullOrEmpty(param.Value))
                 {
-                    sb.Append(temp.Key + "=" + temp.Value + "&");
+                    sb.Append(param.Key + "=" + param.Value + "&");
                 }
             }
             // Removes the trailing '&'. If every value is empty, the length is 0 and Remove throws
