@@ -42,8 +42,8 @@ class Program
         return 0;
     }
 
-    static void Print(string job, bool ok, object res, string msg)
+    static void Print(string call, bool ok, object res, string msg)
     {
-        Console.WriteLine(job + ": " + ok + " " + JsonHelper.ToJson(res) + " " + msg);
+        Console.WriteLine(call + ": " + ok + " " + JsonHelper.ToJson(res) + " " + msg);
     }
 }

@@ -10,15 +10,16 @@ using Xunit;
 namespace PosInterface.Tests
 {
     /// <summary>
-    /// The bank jobs against the gateway and relay stand-in, started on a free loopback port.
+    /// The bank calls (sales, queries and refunds) against the gateway and relay stand-in, started
+    /// on a free loopback port.
     /// </summary>
-    public class BankJobTests
+    public class BankCallTests
     {
         private const string Key = "merchant-key";
         private static readonly int Port = TestDb.FreePort();
         private static readonly string Address = "http://127.0.0.1:" + Port;
 
-        static BankJobTests()
+        static BankCallTests()
         {
             Gateway.Start("127.0.0.1", Port, Key);
             TestDb.AddRow(10, 100, Address, Address, Key, "POS01");
